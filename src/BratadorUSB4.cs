@@ -59,7 +59,7 @@ namespace Top16II
             // Open a listed FTDI Device
             uint ftStatus = FTDI_MM232.FT_OpenEx(bufStringBuilder, FTDI_MM232.FT_OPEN_BY_SERIAL_NUMBER, &ftHandle);
 
-            if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI_MM232.FT_OK)
             {
                 // Nothing was opened, so there is no handle to close here.
                 return 1;
@@ -119,7 +119,7 @@ namespace Top16II
                     uint ftStatus = FTDI_MM232.FT_OpenEx(bufStringBuilder, FTDI_MM232.FT_OPEN_BY_SERIAL_NUMBER, &ftHandle);
 
                     // Returning here skips the allocations below, so there is nothing to free.
-                    if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+                    if (ftStatus != FTDI_MM232.FT_OK)
                     {
                         return 1;
                     }
@@ -267,7 +267,7 @@ namespace Top16II
                     uint ftStatus = FTDI_MM232.FT_OpenEx(bufStringBuilder, FTDI_MM232.FT_OPEN_BY_SERIAL_NUMBER, &ftHandle);
 
                     // Returning here skips the allocations below, so nothing leaks.
-                    if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+                    if (ftStatus != FTDI_MM232.FT_OK)
                     {
                         return 1;
                     }
@@ -391,7 +391,7 @@ namespace Top16II
             // Open a listed FTDI Device
             uint ftStatus = FTDI_MM232.FT_OpenEx(bufStringBuilder, FTDI_MM232.FT_OPEN_BY_SERIAL_NUMBER, &ftHandle);
 
-            if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI_MM232.FT_OK)
             {
                 return 1;
             }
@@ -464,7 +464,7 @@ namespace Top16II
             // Open a listed FTDI Device
             ftStatus = FTDI_MM232.FT_OpenEx(bufStringBuilder, FTDI_MM232.FT_OPEN_BY_SERIAL_NUMBER, &ftHandle);
 
-            if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI_MM232.FT_OK)
             {
                 write("Device did not open, returned = " + ftStatus);
                 return 1;
@@ -474,7 +474,7 @@ namespace Top16II
             // would drop the relays.
             byte mode;
             ftStatus = FTDI_MM232.FT_GetBitMode(ftHandle, &mode);
-            if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI_MM232.FT_OK)
             {
                 FTDI_MM232.FT_Close(ftHandle);
                 return 1;
@@ -486,7 +486,7 @@ namespace Top16II
                 // The 0xF0 argument puts the low four lines in the direction that lets the board
                 // read them. The mode value 1 is asynchronous bit-bang.
                 ftStatus = FTDI_MM232.FT_SetBitMode(ftHandle, 0xF0, 1);
-                if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+                if (ftStatus != FTDI_MM232.FT_OK)
                 {
                     write("Error setting bit mode, returned = " + ftStatus);
                     FTDI_MM232.FT_Close(ftHandle);

@@ -92,7 +92,7 @@ namespace Top16II
             // Open a listed FTDI Device
             uint ftStatus = FTDI_MM232.FT_OpenEx(bufStringBuilder, FTDI_MM232.FT_OPEN_BY_SERIAL_NUMBER, &handle);
 
-            if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI_MM232.FT_OK)
             {
                 //Could not open FTDI device return null
                 return IntPtr.Zero;
@@ -101,12 +101,12 @@ namespace Top16II
 
             // Statuses are summed, so one nonzero result fails the whole setup.
             ftStatus += FTDI_MM232.FT_SetFlowControl(handle, 0, '\0', '\0');
-            ftStatus += FTDI_MM232.FT_SetDataCharacteristics(handle, FTDI_MM232.FT_WORD_LENGTH_8, FTDI_MM232.FT_STOP_BITS_1, FTDI_MM232.FT_PARITY_NONE);
+            ftStatus += FTDI_MM232.FT_SetDataCharacteristics(handle, FTDI_MM232.FT_BITS_8, FTDI_MM232.FT_STOP_BITS_1, FTDI_MM232.FT_PARITY_NONE);
             ftStatus += FTDI_MM232.FT_SetBaudRate (handle, 115200);
                 ftStatus += FTDI_MM232.FT_SetTimeouts(handle, 500, 500);
                 ftStatus += FTDI_MM232.FT_Purge(handle, 0x03);
 
-            if (ftStatus != (uint)FTDI_MM232.FT_STATUS.FT_OK)
+            if (ftStatus != FTDI_MM232.FT_OK)
             {
                 FTDI_MM232.FT_Close(handle);
                 return IntPtr.Zero;
@@ -472,7 +472,7 @@ namespace Top16II
 		/// Channels 1 to 8. The reply is '&gt;' followed by four hex digits that are shifted
 		/// together into a 16-bit count. Example: "&gt;01A3" gives 419.
 		/// </summary>
-		private static unsafe int readInputCount(IntPtr Handle, int input)
+		public static unsafe int readInputCount(IntPtr Handle, int input)
 		{
 			mut.WaitOne();
 			int retVal;
