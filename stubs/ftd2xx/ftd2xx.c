@@ -167,6 +167,8 @@ static void setOutputs(Device *d, UCHAR mask, int on)
 }
 
 // Runs one command of the I/O board's firmware; an unknown or malformed one gets no reply.
+// Answers: the outputs as three decimal digits, an input's 0 or 1, the PWM duty as two hex digits,
+// an analog input's volts as eight characters, a counter as four hex digits.
 static void runCommand(Device *d, const char *c, int length)
 {
     char answer[16];
