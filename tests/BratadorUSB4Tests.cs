@@ -1,3 +1,4 @@
+using System.Collections;
 using Xunit;
 
 namespace Top16II
@@ -7,7 +8,8 @@ namespace Top16II
         [Fact]
         public void SetBitsSwitchesOneBoardsRelays()
         {
-            string board = (string)BratadorUSB4.getSerialNumbers()[0], other = (string)BratadorUSB4.getSerialNumbers()[1];
+            ArrayList boards = BratadorUSB4.getSerialNumbers();
+            string board = (string)boards[0], other = (string)boards[1];
             int otherBits = BratadorUSB4.getBits(other);
 
             Assert.Equal(0, BratadorUSB4.setBits(board, 0x0F, false));
