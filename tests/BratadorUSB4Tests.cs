@@ -27,8 +27,9 @@ namespace Top16II
             try
             {
                 Assert.Equal(0, BratadorUSB4.changeSerialNumber(old, "BR000099"));
-                Assert.Contains("BR000099", BratadorUSB4.getSerialNumbers().ToArray());
-                Assert.DoesNotContain(old, BratadorUSB4.getSerialNumbers().ToArray());
+                object[] boards = BratadorUSB4.getSerialNumbers().ToArray();
+                Assert.Contains("BR000099", boards);
+                Assert.DoesNotContain(old, boards);
             }
             finally
             {

@@ -172,7 +172,7 @@ static void setOutputs(Device *d, UCHAR mask, int on)
 static void runCommand(Device *d, const char *c, int length)
 {
     char answer[16];
-    int n = length == 3 ? c[2] - '0' : 0;
+    int n = length == 3 ? c[2] - '0' : 0, output = hexDigit(c[2]);
     int high = length == 5 ? hexDigit(c[3]) : -1, low = length == 5 ? hexDigit(c[4]) : -1;
     if (length < 3 || c[0] != '#')
         return;
@@ -183,10 +183,10 @@ static void runCommand(Device *d, const char *c, int length)
     }
     else if (length == 3 && c[1] == 'x' && c[2] >= 1 && c[2] <= 8)
         snprintf(answer, sizeof answer, "%d", d->outputs >> (c[2] - 1) & 1);
-    else if (high >= 0 && low >= 0 && c[1] == 'p' && hexDigit(c[2]) >= 1 && hexDigit(c[2]) <= 8)
+    else if (high >= 0 && low >= 0 && c[1] == 'p' && output >= 1 && output <= 8)
     {
-        d->pwm[hexDigit(c[2]) - 1] = (UCHAR)(high << 4 | low);
-        snprintf(answer, sizeof answer, "%02X", d->pwm[hexDigit(c[2]) - 1]);
+        d->pwm[output - 1] = (UCHAR)(high << 4 | low);
+        snprintf(answer, sizeof answer, "%02X", d->pwm[output - 1]);
     }
     else if (c[1] == 'z' && n >= 1 && n <= 8)
         snprintf(answer, sizeof answer, "%8.6f", d->pwm[n - 1] * 5.0 / 255);
