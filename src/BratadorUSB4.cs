@@ -77,8 +77,8 @@ namespace Top16II
 
         /// <summary>
         /// Reads the whole EEPROM, replaces only the serial number and writes every other field
-        /// back unchanged. Returns -1 if the read fails; the write status is ignored and 0 is
-        /// returned.
+        /// back unchanged. Returns -1 if the read fails, otherwise the status of write_EEPROM, so 0
+        /// means the board was reprogrammed.
         /// </summary>
         public static int changeSerialNumber(string oldNumber, string newNumber)
         {
@@ -94,8 +94,7 @@ namespace Top16II
             eEpromData.SerialNumber=newNumber;
             // Must use oldNumber: the device is still enumerated under it until write_EEPROM
             // cycles the port.
-            write_EEPROM(oldNumber);
-            return 0;
+            return write_EEPROM(oldNumber);
         }
         /// <summary>
         /// Reads the EEPROM of the named board into the static eEpromData. Returns 1 if the open
@@ -106,10 +105,10 @@ namespace Top16II
             IntPtr ftHandle;
             StringBuilder bufStringBuilder = new StringBuilder(deviceSerialNumber);
             StringBuilder Manufacturer_C, ManufacturerId_C, Description_C, SerialNumber_C;
-            Manufacturer_C = new StringBuilder();
-            ManufacturerId_C = new StringBuilder();
-            Description_C = new StringBuilder();
-            SerialNumber_C = new StringBuilder();
+            Manufacturer_C = new StringBuilder(255);
+            ManufacturerId_C = new StringBuilder(255);
+            Description_C = new StringBuilder(255);
+            SerialNumber_C = new StringBuilder(255);
             FTDI_MM232.ft_program_data program_Data;
             program_Data = new FTDI_MM232.ft_program_data();
             // Replaced on every call, so a failed open leaves eEpromData empty, with null strings.
@@ -378,10 +377,9 @@ namespace Top16II
         }
 
         /// <summary>
-        /// Reads one byte from the board. On open failure it returns 1, which a caller cannot tell
-        /// apart from a real data byte of 1.
+        /// Reads one byte from the board. On open failure it returns -1.
         /// </summary>
-        private static unsafe byte readNibble(String deviceSerialNumber)
+        private static unsafe int readNibble(String deviceSerialNumber)
         {
             IntPtr ftHandle;
             uint BytesRead;
@@ -393,7 +391,7 @@ namespace Top16II
 
             if (ftStatus != FTDI_MM232.FT_OK)
             {
-                return 1;
+                return -1;
             }
 
             FTDI_MM232.FT_Read(ftHandle, &b, 1, &BytesRead);
@@ -443,10 +441,13 @@ namespace Top16II
             write("\n\n\n");
         }
 
-        //gets the relay states, one bit per relay
+        //gets the relay states, one bit per relay, or -1 if the board does not open
         public static int getBits(string serialNumber)
         {
-            byte bits = readNibble(serialNumber);
+            int read = readNibble(serialNumber);
+            if (read < 0)
+                return -1;
+            byte bits = (byte)read;
             bits = (byte)~bits;
             bits &= 0x0F;
             return bits;

@@ -443,8 +443,8 @@ namespace Top16II
                     {
                         fail = true;
                     }
-                    else
-					    rv=Convert.ToDouble(str.Substring(1));
+                    else if (!Double.TryParse(str.Substring(1), out rv))
+                        fail = true;
 	
 				}
 				else

@@ -41,6 +41,7 @@ namespace Top16II
         public void UnknownSerialNumberFails()
         {
             Assert.Equal(1, BratadorUSB4.setBits("NOSUCH", 0x01, true));
+            Assert.Equal(-1, BratadorUSB4.getBits("NOSUCH"));
             Assert.Equal(-1, BratadorUSB4.changeSerialNumber("NOSUCH", "BR000099"));
         }
     }

@@ -36,9 +36,14 @@ namespace Top16II
         }
 
         [Fact]
-        public void PwmDutyReadsBackAsVolts()
+        public unsafe void PwmDutyReadsBackAsVolts()
         {
             Assert.Equal(0, top16ioII.SetPWM(handle, 200, 3));
+            Assert.Equal(200 * 5.0 / 255, top16ioII.readAnalogInput(handle, 3), 5);
+            // a stale counter reply ahead of the analog one is a bad reply, tried again
+            uint written;
+            fixed (byte* command = System.Text.Encoding.ASCII.GetBytes("#I1\r"))
+                FTDI_MM232.FT_Write(handle, command, 4, &written);
             Assert.Equal(200 * 5.0 / 255, top16ioII.readAnalogInput(handle, 3), 5);
             Assert.Equal(-4, top16ioII.readAnalogInput(handle, 9));
         }
