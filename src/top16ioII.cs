@@ -386,8 +386,6 @@ namespace Top16II
 			int retVal;
 			uint BytesWritten;
 			
-			int returnVal=-1;
-
             bool fail = true;
 			int count=3;
 			
