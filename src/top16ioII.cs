@@ -100,11 +100,11 @@ namespace Top16II
 
 
             // Statuses are summed, so one nonzero result fails the whole setup.
-            ftStatus += FTDI_MM232.FT_SetFlowControl(handle, 0, '\0', '\0');
+            ftStatus += FTDI_MM232.FT_SetFlowControl(handle, FTDI_MM232.FT_FLOW_NONE, '\0', '\0');
             ftStatus += FTDI_MM232.FT_SetDataCharacteristics(handle, FTDI_MM232.FT_BITS_8, FTDI_MM232.FT_STOP_BITS_1, FTDI_MM232.FT_PARITY_NONE);
-            ftStatus += FTDI_MM232.FT_SetBaudRate (handle, 115200);
+            ftStatus += FTDI_MM232.FT_SetBaudRate (handle, FTDI_MM232.FT_BAUD_115200);
                 ftStatus += FTDI_MM232.FT_SetTimeouts(handle, 500, 500);
-                ftStatus += FTDI_MM232.FT_Purge(handle, 0x03);
+                ftStatus += FTDI_MM232.FT_Purge(handle, FTDI_MM232.FT_PURGE_RX | FTDI_MM232.FT_PURGE_TX);
 
             if (ftStatus != FTDI_MM232.FT_OK)
             {
@@ -196,7 +196,7 @@ namespace Top16II
 				// Both buffers are purged before a retry so that stale reply bytes do not shift
 				// the next reply.
 				if (fail)
-					FTDI_MM232.FT_Purge (Handle, 0x0003);
+					FTDI_MM232.FT_Purge (Handle, FTDI_MM232.FT_PURGE_RX | FTDI_MM232.FT_PURGE_TX);
 
 			}
 			
@@ -286,7 +286,7 @@ namespace Top16II
 				}
 
                 if (fail)
-                    FTDI_MM232.FT_Purge(Handle, 0x0003);
+                    FTDI_MM232.FT_Purge(Handle, FTDI_MM232.FT_PURGE_RX | FTDI_MM232.FT_PURGE_TX);
             }
 
 
@@ -362,7 +362,7 @@ namespace Top16II
                     fail = true;
 	              
                 if (fail)
-					FTDI_MM232.FT_Purge (Handle, 0x0003);
+					FTDI_MM232.FT_Purge (Handle, FTDI_MM232.FT_PURGE_RX | FTDI_MM232.FT_PURGE_TX);
 
             }
 
@@ -451,7 +451,7 @@ namespace Top16II
 				}
 
                 if (fail)
-					FTDI_MM232.FT_Purge (Handle, 0x0003);
+					FTDI_MM232.FT_Purge (Handle, FTDI_MM232.FT_PURGE_RX | FTDI_MM232.FT_PURGE_TX);
 			}
 
 			
@@ -548,7 +548,7 @@ namespace Top16II
 				}
 
                 if (fail)
-					FTDI_MM232.FT_Purge (Handle, 0x0003);
+					FTDI_MM232.FT_Purge (Handle, FTDI_MM232.FT_PURGE_RX | FTDI_MM232.FT_PURGE_TX);
 			}
 			
 			if(fail==true)
