@@ -235,11 +235,11 @@ namespace Top16II
             {
                 fail = false;
                 count--;
-				IntPtr Tabsptr = Marshal.StringToCoTaskMemAnsi(cmdStr);
+				IntPtr TxPtr = Marshal.StringToCoTaskMemAnsi(cmdStr);
 
-				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)Tabsptr, 4, &BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)TxPtr, 4, &BytesWritten);
 
-				Marshal.FreeCoTaskMem(Tabsptr);
+				Marshal.FreeCoTaskMem(TxPtr);
 	        
 				if (retVal != 0)
 				{
@@ -249,12 +249,12 @@ namespace Top16II
 				}
 
 
-				IntPtr Rptr = Marshal.AllocCoTaskMem(100);
+				IntPtr RxPtr = Marshal.AllocCoTaskMem(100);
 
-				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)Rptr, 3, &BytesWritten);
-				str = Marshal.PtrToStringAnsi(Rptr, (int)BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)RxPtr, 3, &BytesWritten);
+				str = Marshal.PtrToStringAnsi(RxPtr, (int)BytesWritten);
 
-				Marshal.FreeCoTaskMem(Rptr);
+				Marshal.FreeCoTaskMem(RxPtr);
 				
 				if (retVal != 0)
 				{
@@ -302,7 +302,7 @@ namespace Top16II
 
         /// <summary>
         /// Sends "#p", the output nibble, two hex PWM digits, then CR. pwm 5 becomes "05". There is
-        /// a single attempt, since ii starts at 1.
+        /// a single attempt, since count starts at 1.
         /// </summary>
         public static unsafe int SetPWM(IntPtr Handle, byte pwm, byte output)
 		{
@@ -311,7 +311,7 @@ namespace Top16II
 			uint BytesWritten;
 
 			bool fail = true;
-			int ii = 1;
+			int count = 1;
 			
 			string str="";
 			string cmdStr="";
@@ -321,15 +321,15 @@ namespace Top16II
 			else
                 cmdStr = String.Format("#p" + nibbleToHexchar((byte)(output&0x0f)) + nibbleToHexchar((byte)((pwm&0xF0)>>4)) + nibbleToHexchar((byte)(pwm&0x0f)) + "\r");
 					
-            while (fail && ii > 0)
+            while (fail && count > 0)
 			{
 				fail=false;
-				ii--;
-				IntPtr Tabsptr = Marshal.StringToCoTaskMemAnsi(cmdStr);
+				count--;
+				IntPtr TxPtr = Marshal.StringToCoTaskMemAnsi(cmdStr);
 
-				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)Tabsptr, 6, &BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)TxPtr, 6, &BytesWritten);
 
-				Marshal.FreeCoTaskMem(Tabsptr);
+				Marshal.FreeCoTaskMem(TxPtr);
 	        
 				if (retVal != 0)
 				{
@@ -337,12 +337,12 @@ namespace Top16II
 					return -4; 	//Unable to Write Data to Board Check Wires
 				}
 
-				IntPtr Rptr = Marshal.AllocCoTaskMem(100);
+				IntPtr RxPtr = Marshal.AllocCoTaskMem(100);
 
-				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)Rptr, 4, &BytesWritten);
-				str = Marshal.PtrToStringAnsi(Rptr, (int)BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)RxPtr, 4, &BytesWritten);
+				str = Marshal.PtrToStringAnsi(RxPtr, (int)BytesWritten);
 
-				Marshal.FreeCoTaskMem(Rptr);
+				Marshal.FreeCoTaskMem(RxPtr);
 	        
 				if (retVal != 0)
 				{
@@ -406,11 +406,11 @@ namespace Top16II
                 fail = false;
 				count--;
 				
-				IntPtr Tabsptr = Marshal.StringToCoTaskMemAnsi(cmdStr);
+				IntPtr TxPtr = Marshal.StringToCoTaskMemAnsi(cmdStr);
 
-				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)Tabsptr, 4, &BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)TxPtr, 4, &BytesWritten);
 
-				Marshal.FreeCoTaskMem(Tabsptr);
+				Marshal.FreeCoTaskMem(TxPtr);
 	        
 				if (retVal != 0)
 				{
@@ -419,12 +419,12 @@ namespace Top16II
 				}
 
 
-				IntPtr Rptr = Marshal.AllocCoTaskMem(100);
+				IntPtr RxPtr = Marshal.AllocCoTaskMem(100);
 
-				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)Rptr, 10, &BytesWritten);
-				str = Marshal.PtrToStringAnsi(Rptr, (int)BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)RxPtr, 10, &BytesWritten);
+				str = Marshal.PtrToStringAnsi(RxPtr, (int)BytesWritten);
 
-				Marshal.FreeCoTaskMem(Rptr);
+				Marshal.FreeCoTaskMem(RxPtr);
 				
 				if (retVal != 0)
 				{
@@ -495,11 +495,11 @@ namespace Top16II
             {
                 fail = false;
 				count--;
-				IntPtr Tabsptr = Marshal.StringToCoTaskMemAnsi(cmdStr);
+				IntPtr TxPtr = Marshal.StringToCoTaskMemAnsi(cmdStr);
 
-				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)Tabsptr, 4, &BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Write(Handle, (void*)TxPtr, 4, &BytesWritten);
 
-				Marshal.FreeCoTaskMem(Tabsptr);
+				Marshal.FreeCoTaskMem(TxPtr);
 	        
 				if (retVal != 0)
 				{
@@ -508,12 +508,12 @@ namespace Top16II
 				}
 
 
-				IntPtr Rptr = Marshal.AllocCoTaskMem(100);
+				IntPtr RxPtr = Marshal.AllocCoTaskMem(100);
 
-				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)Rptr, 6, &BytesWritten);
-				str = Marshal.PtrToStringAnsi(Rptr, (int)BytesWritten);
+				retVal = (int)FTDI_MM232.FT_Read(Handle, (void*)RxPtr, 6, &BytesWritten);
+				str = Marshal.PtrToStringAnsi(RxPtr, (int)BytesWritten);
 
-				Marshal.FreeCoTaskMem(Rptr);
+				Marshal.FreeCoTaskMem(RxPtr);
 				
 				if (retVal != 0)
 				{
